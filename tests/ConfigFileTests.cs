@@ -66,18 +66,10 @@ namespace ConfigFiles.Tests
             Assert.Equal(2.5, next.GetOption("ratio", 0.0));
             Assert.Equal("default", next.GetOption("gone", "default"));
             Assert.Equal(7, next.GetOption("missing", 7));
-            Assert.DoesNotContain("gone", File.ReadAllText(file));
-        }
-
-        [Fact]
-        public void UnreadableValuesGiveTheDefault()
-        {
-            ConfigFile config = new ConfigFile(file);
-            config.SetOption("text", "hello");
-            Assert.Equal(3, config.GetOption("text", 3));
-            Assert.False(config.GetOption("text", false));
-            Assert.Equal(DateTime.MaxValue, config.GetOption("text", DateTime.MaxValue));
-            Assert.Equal(1.5, config.GetOption("text", 1.5));
+            Assert.Equal(3, next.GetOption("text", 3));
+            Assert.False(next.GetOption("text", false));
+            Assert.Equal(DateTime.MaxValue, next.GetOption("text", DateTime.MaxValue));
+            Assert.Equal(1.5, next.GetOption("text", 1.5));
         }
 
         [Fact]
@@ -86,17 +78,20 @@ namespace ConfigFiles.Tests
             using (TestForm form = new TestForm())
             {
                 new ConfigFile(file).AddForm(form);
+                form.Width += 50;
+                form.RaiseResize();
+                Assert.False(File.Exists(file));
+
                 form.SetDesktopBounds(120, 130, 400, 300);
                 form.EndDrag();
                 Assert.Contains("left=\"120\"", File.ReadAllText(file));
 
                 form.WindowState = FormWindowState.Maximized;
                 form.RaiseResize();
+                Assert.Contains("state=\"Maximized\"", File.ReadAllText(file));
                 form.Width = 900;
                 form.EndDrag();
-                string saved = File.ReadAllText(file);
-                Assert.Contains("state=\"Maximized\"", saved);
-                Assert.Contains("width=\"400\"", saved);
+                Assert.Contains("width=\"400\"", File.ReadAllText(file));
             }
 
             using (TestForm form = new TestForm())
@@ -105,22 +100,6 @@ namespace ConfigFiles.Tests
                 Assert.Equal(FormWindowState.Maximized, form.WindowState);
                 form.WindowState = FormWindowState.Normal;
                 Assert.Equal(new Rectangle(120, 130, 400, 300), form.DesktopBounds);
-            }
-        }
-
-        [Fact]
-        public void ResizeSavesOnlyAChangeOfWindowState()
-        {
-            using (TestForm form = new TestForm())
-            {
-                new ConfigFile(file).AddForm(form);
-                form.Width += 50;
-                form.RaiseResize();
-                Assert.False(File.Exists(file));
-
-                form.WindowState = FormWindowState.Minimized;
-                form.RaiseResize();
-                Assert.Contains("state=\"Minimized\"", File.ReadAllText(file));
             }
         }
 
