@@ -47,8 +47,8 @@ namespace ConfigFiles
             State = f.WindowState;
             if (f.WindowState == FormWindowState.Normal)
             {
-                Left = f.Left;
-                Top = f.Top;
+                Left = f.DesktopBounds.Left;
+                Top = f.DesktopBounds.Top;
                 Width = f.Width;
                 Height = f.Height;
             }
