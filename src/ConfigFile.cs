@@ -82,8 +82,6 @@ namespace ConfigFiles
                     Writer.WriteStartElement("forms");
                     foreach (FormData Data in forms)
                     {
-                        string Dummy = Data.Name;
-
                         Writer.WriteStartElement("form");
                         Data.SaveData(Writer);
                         Writer.WriteEndElement();
